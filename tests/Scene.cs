@@ -1,0 +1,38 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Runs the program's own scene, as MainScene builds it, on the player's commands.
+/// </summary>
+static class Scene
+{
+    /// <summary>Builds a fresh scene, runs the commands (then quits) and gives what was printed.</summary>
+    public static string Run(string commands, string parametersFile = null)
+    {
+        MainScene.Build(parametersFile);
+        var output = new StringWriter();
+        Player.Run(new StringReader(commands), output);
+        return output.ToString();
+    }
+
+    /// <summary>What `show PATH` prints.</summary>
+    public static string Show(string path)
+    {
+        var output = new StringWriter();
+        Player.Execute("show " + path, output);
+        return output.ToString();
+    }
+
+    public static T Get<T>(string path) => Player.Find(path).GetComponent<T>();
+
+    /// <summary>A parameters file for the platform, in a fresh temporary folder.</summary>
+    public static string ParametersFile(string json)
+    {
+        string path = Path.Combine(Directory.CreateTempSubdirectory().FullName, "session.json");
+        File.WriteAllText(path, json);
+        return path;
+    }
+}
