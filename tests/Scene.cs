@@ -18,6 +18,20 @@ static class Scene
         return output.ToString();
     }
 
+    /// <summary>Builds a fresh scene and runs its first frame, for commands given by Do.</summary>
+    public static void Start(string parametersFile = null)
+    {
+        MainScene.Build(parametersFile);
+        Engine.Frame();
+    }
+
+    /// <summary>Runs the commands, one a line, without quitting.</summary>
+    public static void Do(string commands)
+    {
+        foreach (string line in commands.Split('\n'))
+            Player.Execute(line, TextWriter.Null);
+    }
+
     /// <summary>What `show PATH` prints.</summary>
     public static string Show(string path)
     {
