@@ -112,6 +112,12 @@ public class MovementSelector : MonoBehaviour
                 _lastPlayedType = MovementType.ARC;
                 break;
 
+            case MovementType.RANDOM:
+                _currentType = MovementType.RANDOM;
+                Movements.RandomMovement(MotionPersonna.Instance.transform, 0, amplitude, speed, 0, 360, duration);
+                _lastPlayedType = MovementType.RANDOM;
+                break;
+
             case MovementType.PAUSE:
                 _currentType = MovementType.PAUSE;
                 Movements.Pause(MotionPersonna.Instance.transform, speed);

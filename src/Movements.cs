@@ -188,10 +188,10 @@ public class Movements
             amplitudeAngle = 9;
         }
 
-        // Speed has already been converted to radians here, while the bounds come from
-        // GameManager, so the 0.9 threshold is compared in those mixed units.
+        // Speed has already been converted to radians here, so it is compared in degrees per
+        // second against GameManager's speed range.
         if (Mathf.InverseLerp(GameManager.Instance.MinSpeedValue,
-                GameManager.Instance.MaxAmplitude, speed) > 0.9f)
+                GameManager.Instance.MaxSpeedValue, speed * Mathf.Rad2Deg) > 0.9f)
         {
             amplitudeAngle = Mathf.Min(amplitudeAngle, 8);
         }
@@ -614,17 +614,16 @@ public class Movements
             }
         }
 
-        // The callback gets elapsed seconds, not a 0 to 1 fraction, so callers that lerp with it
-        // reach the end after one second, whatever the duration.
+        // The callback gets the elapsed fraction of the duration, so callers can lerp with it.
         while (time < duration)
         {
             time += Time.deltaTime;
-            callback(time);
+            callback(time / duration);
 
             yield return new WaitForEndOfFrame();
         }
 
-        callback(duration);
+        callback(1);
     }
 
     public static IEnumerator Animate(float duration, Action callback)
@@ -657,15 +656,15 @@ public class Movements
     public static void RandomMovement(Transform target, float amplitudeMin, float amplitudeMax, float speed,
         float angleMin, float angleMax, float duration)
     {
+        speed *= Mathf.Deg2Rad;
         Vector2 startingPoint;
         var direction = new Vector3(1, 0, 1);
         var t = 0f;
 
-        // Cos and Sin get angleMin in degrees without conversion, and the z tilt uses direction.y,
-        // which is 0, so the start pose has only an x tilt.
-        target.GetComponent<MonoBehaviour>()?.StartCoroutine(SmoothTransition(target, speed, Quaternion.Euler(Mathf.Cos(angleMin) * amplitudeMin * direction.x, 0,
-            Mathf.Sin(angleMin) * amplitudeMin *
-            direction.y), Vector3.zero, () => // start on the trajectory
+        // The start pose is the point at angleMin on the circle of radius amplitudeMin.
+        target.GetComponent<MonoBehaviour>()?.StartCoroutine(SmoothTransition(target, speed, Quaternion.Euler(Mathf.Cos(angleMin * Mathf.Deg2Rad) * amplitudeMin * direction.x, 0,
+            Mathf.Sin(angleMin * Mathf.Deg2Rad) * amplitudeMin *
+            direction.z), Vector3.zero, () => // start on the trajectory
         {
             // generate a first triple of points
             var controlPoint1 = ComputeRandomPoint(angleMin, angleMax, amplitudeMin, amplitudeMax);
@@ -695,9 +694,8 @@ public class Movements
                 }
 
                 t = Mathf.Min(t + speed * Time.deltaTime, 1f);
-                // Only controlPoint1 is applied, so the pose jumps from one control point to the
-                // next instead of blending along the segment.
-                startingPoint = controlPoint1;
+                // The pose blends along the segment from controlPoint1 to controlPoint2.
+                startingPoint = Vector2.Lerp(controlPoint1, controlPoint2, t);
                 target.transform.rotation = Quaternion.Euler(startingPoint.x, 0, startingPoint.y);
             }));
         }));
@@ -732,8 +730,9 @@ public class Movements
         var directorVector = point - previousPoint;
         var targetAmplitude = (float)Math.Sqrt(
             directorVector.x * directorVector.x + directorVector.y * directorVector.y);
-        // Atan gives radians in (-PI/2, PI/2), and a zero x is divided without a guard.
-        var targetAngle = (float)Math.Atan(directorVector.y / directorVector.x);
+        // Atan gives radians in (-PI/2, PI/2), turned into degrees; a zero x is divided without
+        // a guard.
+        var targetAngle = (float)Math.Atan(directorVector.y / directorVector.x) * Mathf.Rad2Deg;
 
         // change amplitude
         var targetAmplitude2 = targetAmplitude;

@@ -171,7 +171,10 @@ public class MainProgramTests
         Assert.Null(Player.Find("Canvas/Cards/0"));
         Assert.Equal(2, GameManager.Instance.Sequence.CurrentMovement.id);
 
-        Scene.Run("click Canvas/Movements/Linear\nclick Canvas/Start\nwait 3\nclick Canvas/Clear\nwait 2.1");
+        Scene.Start();
+        Scene.Do("click Canvas/Movements/Linear\nclick Canvas/Start\nwait 3\nclick Canvas/Clear\nwait 1");
+        Assert.NotEqual(0, Quaternion.Angle(Quaternion.identity, MotionPersonna.Instance.transform.rotation));
+        Scene.Do("wait 1.1");
         Assert.Equal(0, Quaternion.Angle(Quaternion.identity, MotionPersonna.Instance.transform.rotation));
         Assert.Contains("Start  button clickable", Scene.Show("Canvas"));
         Assert.Contains("AddPause  button disabled", Scene.Show("Canvas"));

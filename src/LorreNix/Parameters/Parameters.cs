@@ -525,9 +525,8 @@ namespace LorreNix.Parameters
                     return;
                 this.value = v;
                 ApplySliderParameters();
-                // Invokes with the unclamped argument, not the stored v, so listeners can receive
-                // a value outside the range.
-                OnValueChanged.Invoke(value);
+                // Listeners get the clamped value, so they never see one outside the range.
+                OnValueChanged.Invoke(v);
             }
         }
 
