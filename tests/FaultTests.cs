@@ -14,12 +14,20 @@ public class FaultTests
     public void ARandomCardMovesTheFigureSmoothly()
     {
         Scene.Start();
-        Scene.Do("click Canvas/Movements/Random\nclick Canvas/Start\nwait 3");
+        Scene.Do("click Canvas/Movements/Random\nclick Canvas/Start\nwait 1");
         Assert.Equal(MovementType.RANDOM, MovementSelector.Instance.CurrentType);
-        Quaternion before = MotionPersonna.Instance.transform.rotation;
-        Scene.Do("wait 0.05");
-        float step = Quaternion.Angle(before, MotionPersonna.Instance.transform.rotation);
-        Assert.InRange(step, 0.001f, 1f);
+        Transform figure = MotionPersonna.Instance.transform;
+        Quaternion start = figure.rotation, previous = start;
+        float largestStep = 0, farthest = 0;
+        for (int frame = 0; frame < 180; frame++)
+        {
+            Engine.Frame();
+            largestStep = Mathf.Max(largestStep, Quaternion.Angle(previous, figure.rotation));
+            farthest = Mathf.Max(farthest, Quaternion.Angle(start, figure.rotation));
+            previous = figure.rotation;
+        }
+        Assert.True(farthest > 1, $"the figure moved {farthest} degrees");
+        Assert.True(largestStep < 1, $"the figure jumped {largestStep} degrees");
     }
 
     [Fact]
