@@ -171,7 +171,10 @@ public static class MainScene
         return root;
     }
 
-    private static GameObject Child(GameObject parent, string name, params Type[] components)
+    /// <summary>
+    /// A UI object under parent, with these components.
+    /// </summary>
+    public static GameObject Child(GameObject parent, string name, params Type[] components)
     {
         GameObject child = new GameObject(name, typeof(RectTransform));
         child.transform.SetParent(parent.transform);
@@ -234,7 +237,7 @@ public static class MainScene
     /// <summary>
     /// Sets a serialized field as the scene file would, whatever its access.
     /// </summary>
-    private static void Set(object target, string field, object value)
+    public static void Set(object target, string field, object value)
     {
         for (Type type = target.GetType(); type != null; type = type.BaseType)
         {

@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.IO;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -33,18 +32,12 @@ public class MainProgramTests
     [Fact]
     public void CardTitlesAreFrenchWhenTheSystemIsFrench()
     {
-        CultureInfo before = CultureInfo.CurrentUICulture;
-        CultureInfo.CurrentUICulture = new CultureInfo("fr-FR");
-        try
+        Scene.InFrench(() =>
         {
             Scene.Run("click Canvas/Movements/Linear\nclick Canvas/Movements/Random");
             Assert.Contains("\"Ligne\"", Scene.Show("Canvas/Cards/0/MovementName"));
             Assert.Contains("\"Aléatoire\"", Scene.Show("Canvas/Cards/1/MovementName"));
-        }
-        finally
-        {
-            CultureInfo.CurrentUICulture = before;
-        }
+        });
     }
 
     [Fact]

@@ -1,3 +1,5 @@
+using System;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -41,6 +43,21 @@ static class Scene
     }
 
     public static T Get<T>(string path) => Player.Find(path).GetComponent<T>();
+
+    /// <summary>Runs the check with the system's language set to French.</summary>
+    public static void InFrench(Action check)
+    {
+        CultureInfo before = CultureInfo.CurrentUICulture;
+        CultureInfo.CurrentUICulture = new CultureInfo("fr-FR");
+        try
+        {
+            check();
+        }
+        finally
+        {
+            CultureInfo.CurrentUICulture = before;
+        }
+    }
 
     /// <summary>A parameters file for the platform, in a fresh temporary folder.</summary>
     public static string ParametersFile(string json)

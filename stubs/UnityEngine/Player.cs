@@ -130,14 +130,16 @@ namespace UnityEngine
 
         static string N(float f) => f.ToString("0.##", CultureInfo.InvariantCulture);
 
+        static string Locked(Selectable s) => s.interactable ? "" : " locked";
+
         static string Describe(Component c) => c switch
         {
-            Text t => $"\"{t.text}\"",
+            Text t => $"\"{t.text}\"" + (t.color.ToString() == "#FFFFFF" ? "" : $" {t.color}"),
             TextMeshProUGUI t => $"\"{t.text}\"",
-            TMP_InputField f => $"input \"{f.text}\"" + (f.interactable ? "" : " locked"),
+            TMP_InputField f => $"input \"{f.text}\"" + Locked(f),
             Button b => $"button {(b.interactable ? "clickable" : "disabled")} {b.colors.normalColor}",
-            Slider s => $"slider {N(s.value)} [{N(s.minValue)}..{N(s.maxValue)}]",
-            Dropdown d => $"dropdown {d.value} [{string.Join("|", d.options.Select(o => o.text))}]",
+            Slider s => $"slider {N(s.value)} [{N(s.minValue)}..{N(s.maxValue)}]" + Locked(s),
+            Dropdown d => $"dropdown {d.value} [{string.Join("|", d.options.Select(o => o.text))}]" + Locked(d),
             TMP_Dropdown d => $"dropdown {d.value} [{string.Join("|", d.options.Select(o => o.text))}]",
             UILineRenderer l => l.Points.Length == 0 ? "line 0 points" : $"line {l.Points.Length} points "
                 + $"{N(l.Points.Max(p => p.x) - l.Points.Min(p => p.x))}x{N(l.Points.Max(p => p.y) - l.Points.Min(p => p.y))}",
