@@ -188,10 +188,7 @@ public static class MainScene
     private static Button AddButton(GameObject parent, string name, UnityEngine.Object target, string method, object argument = null)
     {
         Button button = Child(parent, name, typeof(Button)).GetComponent<Button>();
-        if (argument == null)
-            button.onClick.AddPersistentListener(target, method);
-        else
-            button.onClick.AddPersistentListener(target, method, argument);
+        Listen(button.onClick, target, method, argument);
         return button;
     }
 

@@ -25,7 +25,6 @@ namespace UnityEngine
         public override bool Equals(object o) => o is Object other ? this == other : o == null && !Alive(this);
         public override int GetHashCode() => id;
 
-        public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => Serializer.Instantiate(original, parent);
         public static void Destroy(Object obj) => Engine.Destroy(obj);
         public static void DontDestroyOnLoad(Object target) { }
@@ -97,7 +96,6 @@ namespace UnityEngine
             foreach (Transform child in t) Collect(child, found);
         }
 
-        public override string name { get => base.name; set => base.name = value; }
     }
 
     public class Component : Object

@@ -55,7 +55,6 @@ namespace UnityEngine
             }
             copy.name = source.name + "(Clone)";
             copy.transform.SetParent(parent);
-            copy.active = false;
             copy.SetActive(source.activeSelf);
             return (T)map[original];
         }
