@@ -120,24 +120,9 @@ public static class MainScene
 
         Set(script, "DurationSlider", AddSliderBlock(card, "Duration", 10, 300, 60, Parameter.Suffixe.TEMPS_S, script, "SetDuration").gameObject);
 
-        GameObject range = Child(card, "Range");
-        MinMaxSlider minMax = range.AddComponent<MinMaxSlider>();
-        minMax.minBound = 0;
-        minMax.maxBound = 360;
-        minMax.minValue = 0;
-        minMax.maxValue = 180;
-        minMax.gap = 36;
-        minMax.decimals = 0;
-        minMax.suffixe = "°";
-        minMax.labelTerm = "Range";
-        minMax.slider_min = Child(range, "Min", typeof(Slider)).GetComponent<Slider>();
-        minMax.slider_max = Child(range, "Max", typeof(Slider)).GetComponent<Slider>();
-        minMax.slider_max.value = 0.5f;
-        minMax.text_label = Child(range, "Label", typeof(Text)).GetComponent<Text>();
-        minMax.text_valueMin = Child(range, "MinValue", typeof(Text)).GetComponent<Text>();
-        minMax.text_valueMax = Child(range, "MaxValue", typeof(Text)).GetComponent<Text>();
-        minMax.OnValueChanged.AddPersistentListener(script, "SetRange");
-        Set(script, "RangeSlider", range);
+        MinMaxSlider range = AddMinMaxSlider(card, "Range", 0, 360, 0, 180, 36, 0, "°");
+        range.OnValueChanged.AddPersistentListener(script, "SetRange");
+        Set(script, "RangeSlider", range.gameObject);
 
         GameObject direction = Child(card, "Direction");
         foreach (bool forward in new[] { true, false })
@@ -220,6 +205,31 @@ public static class MainScene
         Set(slider, "text_AttachedText", Child(block, "Text", typeof(Text)).GetComponent<Text>());
         slider.OnValueChanged.AddPersistentListener(target, method);
         return slider;
+    }
+
+    /// <summary>
+    /// A MinMaxSlider labelled "Range", with its Min and Max sliders already at the values' places,
+    /// as the editor leaves them.
+    /// </summary>
+    public static MinMaxSlider AddMinMaxSlider(GameObject parent, string name, float minBound, float maxBound, float minValue, float maxValue, float gap, int decimals, string suffixe)
+    {
+        MinMaxSlider range = Child(parent, name, typeof(MinMaxSlider)).GetComponent<MinMaxSlider>();
+        range.minBound = minBound;
+        range.maxBound = maxBound;
+        range.minValue = minValue;
+        range.maxValue = maxValue;
+        range.gap = gap;
+        range.decimals = decimals;
+        range.suffixe = suffixe;
+        range.labelTerm = "Range";
+        range.slider_min = Child(range.gameObject, "Min", typeof(Slider)).GetComponent<Slider>();
+        range.slider_max = Child(range.gameObject, "Max", typeof(Slider)).GetComponent<Slider>();
+        range.slider_min.value = Mathf.InverseLerp(minBound, maxBound, minValue);
+        range.slider_max.value = Mathf.InverseLerp(minBound, maxBound, maxValue);
+        range.text_label = Child(range.gameObject, "Label", typeof(Text)).GetComponent<Text>();
+        range.text_valueMin = Child(range.gameObject, "MinValue", typeof(Text)).GetComponent<Text>();
+        range.text_valueMax = Child(range.gameObject, "MaxValue", typeof(Text)).GetComponent<Text>();
+        return range;
     }
 
     private static TMP_InputField AddInputField(GameObject parent, string name, string text, Card card, string method)

@@ -51,22 +51,7 @@ public static class ControlsExample
         level.parameterName = "Level";
         level.Dropdown_AttachedDropdown = MainScene.Child(level.gameObject, "Dropdown", typeof(Dropdown)).GetComponent<Dropdown>();
 
-        MinMaxSlider range = MainScene.Child(controls, "Range", typeof(MinMaxSlider)).GetComponent<MinMaxSlider>();
-        range.minBound = 0;
-        range.maxBound = 10;
-        range.minValue = 2;
-        range.maxValue = 6;
-        range.gap = 1;
-        range.decimals = 1;
-        range.suffixe = " m";
-        range.labelTerm = "Range";
-        range.slider_min = MainScene.Child(range.gameObject, "Min", typeof(Slider)).GetComponent<Slider>();
-        range.slider_max = MainScene.Child(range.gameObject, "Max", typeof(Slider)).GetComponent<Slider>();
-        range.slider_min.value = 0.2f;
-        range.slider_max.value = 0.6f;
-        range.text_label = MainScene.Child(range.gameObject, "Label", typeof(Text)).GetComponent<Text>();
-        range.text_valueMin = MainScene.Child(range.gameObject, "MinValue", typeof(Text)).GetComponent<Text>();
-        range.text_valueMax = MainScene.Child(range.gameObject, "MaxValue", typeof(Text)).GetComponent<Text>();
+        MinMaxSlider range = MainScene.AddMinMaxSlider(controls, "Range", 0, 10, 2, 6, 1, 1, " m");
 
         UIEnabler enabler = controls.AddComponent<UIEnabler>();
         enabler.selectables.AddRange(new Selectable[] { volume.Slider_AttachedSlider, level.Dropdown_AttachedDropdown, range.slider_min, range.slider_max });

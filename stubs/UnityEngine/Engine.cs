@@ -142,12 +142,6 @@ namespace UnityEngine
             if (b.enabledCalled) { b.enabledCalled = false; Send(b, "OnDisable"); }
         }
 
-        internal static void EnabledChanged(MonoBehaviour b)
-        {
-            if (!b.gameObject.activeInHierarchy) return;
-            if (b.enabled) Enable(b); else Disable(b);
-        }
-
         internal static void ActivationChanged(GameObject go, bool active)
         {
             foreach (var b in go.components.OfType<MonoBehaviour>().ToList())

@@ -116,7 +116,7 @@ namespace UnityEngine
         public Quaternion localRotation = Quaternion.identity;
         public Vector3 localScale = Vector3.one;
 
-        public Transform parent { get => parentTransform; set => SetParent(value); }
+        public Transform parent => parentTransform;
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
@@ -170,12 +170,7 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        bool isEnabled = true;
-        public bool enabled
-        {
-            get => isEnabled;
-            set { if (isEnabled != value) { isEnabled = value; Engine.EnabledChanged((MonoBehaviour)this); } }
-        }
+        public bool enabled { get; set; } = true;
     }
 
     public class Coroutine
