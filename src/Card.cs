@@ -220,7 +220,7 @@ public class Card : MonoBehaviour
             float minBound = RangeSlider.GetComponent<MinMaxSlider>().minBound;
             float maxBound = RangeSlider.GetComponent<MinMaxSlider>().maxBound;
             // The gap is converted to slider units, e.g. a gap of 36 with bounds 0..360 gives 0.1.
-            float _gap = Mathf.InverseLerp(minBound, maxBound, RangeSlider.GetComponent<MinMaxSlider>().gap);
+            float _gap = Mathf.InverseLerp(0, maxBound - minBound, RangeSlider.GetComponent<MinMaxSlider>().gap);
 
             RangeSlider.GetComponent<MinMaxSlider>().slider_min.value = slider_min;
 

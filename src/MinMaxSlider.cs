@@ -57,7 +57,7 @@ public class MinMaxSlider : MonoBehaviour
         {
             // The gap is converted to track units, e.g. a gap of 0.1 with bounds 0..1 stays 0.1.
             // The min can go no higher than 1 - gap, and pushes the max up if it gets too close.
-            float _gap = Mathf.InverseLerp(minBound, maxBound, gap);
+            float _gap = Mathf.InverseLerp(0, maxBound - minBound, gap);
 
             slider_min.value = Mathf.Clamp(value, 0f, 1f - _gap);
 
@@ -76,7 +76,7 @@ public class MinMaxSlider : MonoBehaviour
         SetSlider(slider_max, (value) =>
         {
 			// The max can go no lower than the gap, and pushes the min down if it gets too close.
-			float _gap = Mathf.InverseLerp(minBound, maxBound, gap);
+			float _gap = Mathf.InverseLerp(0, maxBound - minBound, gap);
 
 			slider_max.value = Mathf.Clamp(value, 0 + _gap, 1f);
 
@@ -152,7 +152,7 @@ public class MinMaxSlider : MonoBehaviour
     {
        SetSlider(slider_min, (sliderValue) =>
        {
-           float _gap = Mathf.InverseLerp(minBound, maxBound, gap);
+           float _gap = Mathf.InverseLerp(0, maxBound - minBound, gap);
 
            slider_min.value = Mathf.Clamp(sliderValue, 0f, 1f - _gap);
 
@@ -172,7 +172,7 @@ public class MinMaxSlider : MonoBehaviour
     {
         SetSlider(slider_max, (sliderValue) =>
         {
-            float _gap = Mathf.InverseLerp(minBound, maxBound, gap);
+            float _gap = Mathf.InverseLerp(0, maxBound - minBound, gap);
 
             slider_max.value = Mathf.Clamp(sliderValue, 0 + _gap, 1f);
 

@@ -36,6 +36,14 @@ public class ControlsTests
         Assert.Contains("Slider  slider 5 [0..20]", Scene.Show("Controls/Volume"));
         Assert.Contains("Text  \"25 %\"", Scene.Show("Controls/Volume"));
         Assert.Contains("dropdown 1", Scene.Show("Controls/Level"));
+
+        SliderBlock volume = Scene.Get<SliderBlock>("Controls/Volume");
+        int changes = 0;
+        volume.OnValueChanged.AddListener(value => changes++);
+        volume.SetValue(30);
+        volume.SendStartValue(35);
+        Engine.Frame();
+        Assert.Equal(1, changes);
     }
 
     [Fact]
@@ -59,6 +67,15 @@ public class ControlsTests
         Assert.Equal(0, range.minValue, 4);
         Assert.Equal(1, range.maxValue, 4);
         Assert.Contains("MaxValue  \"1.0 m\"", screen);
+
+        ControlsExample.Build();
+        Engine.Frame();
+        range = Scene.Get<MinMaxSlider>("Controls/Range");
+        range.minBound = 10;
+        range.maxBound = 20;
+        Scene.Do("slide Controls/Range/Min 0.95");
+        Assert.Equal(19, range.minValue, 4);
+        Assert.Equal(20, range.maxValue, 4);
     }
 
     [Fact]

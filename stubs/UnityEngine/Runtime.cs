@@ -18,6 +18,7 @@ namespace UnityEngine
     {
         public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
         public static void Quit() => Engine.QuitRequested = true;
+        public static bool isPlaying => true;
     }
 
     public enum KeyCode { None, Alpha1, T, LeftShift, RightShift, LeftControl, RightControl }

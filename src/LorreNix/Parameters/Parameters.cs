@@ -321,7 +321,7 @@ namespace LorreNix.Parameters
             this.sliderParameter.Value = value;
             this.Slider_AttachedSlider.value = this.sliderParameter.DiscreteSteps ? value / this.sliderParameter.Coefficient : value;
             this.last_paramValue = this.sliderParameter.Value;
-            this.last_sliderValue = this.Slider_AttachedSlider.value;
+            this.last_sliderValue = this.sliderParameter.Value;
             this.Text_AttachedText.text = this.GetText();
         }
 
@@ -428,7 +428,7 @@ namespace LorreNix.Parameters
             this.sliderParameter.Value = value;
             this.Slider_AttachedSlider.value = this.sliderParameter.DiscreteSteps ? value / this.sliderParameter.Coefficient : value;
             this.last_paramValue = this.sliderParameter.Value;
-            this.last_sliderValue = this.Slider_AttachedSlider.value;
+            this.last_sliderValue = this.sliderParameter.Value;
             this.blockEventEmission = false;
 
             // Raised once, after the flag is cleared, so listeners get exactly one notification

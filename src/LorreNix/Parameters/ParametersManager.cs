@@ -33,8 +33,10 @@ namespace LorreNix.Parameters
             {
                 Destroy(gameObject);
             }
-            // Keeps the manager across scene loads, so parameter values survive a scene change.
-            DontDestroyOnLoad(gameObject);
+            // Keeps the manager across scene loads, so parameter values survive a scene change; this
+            // is only allowed in play mode.
+            if (Application.isPlaying)
+                DontDestroyOnLoad(gameObject);
         }
 
         public static bool Exists(string parameterID)
