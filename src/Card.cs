@@ -252,10 +252,10 @@ public class Card : MonoBehaviour
                 RangeSlider.GetComponent<MinMaxSlider>().maxValue = Mathf.Lerp(minBound, maxBound, _slider_max.value);
             }
 
-            // The raw requested max is written back after clamping, and the listeners get the
-            // unclamped slider_min/slider_max, not the clamped values.
-            RangeSlider.GetComponent<MinMaxSlider>().slider_max.value = slider_max;
-            RangeSlider.GetComponent<MinMaxSlider>().OnValueChanged.Invoke(slider_min, slider_max);
+            // The max keeps its clamped value, and the listeners get the clamped values in the
+            // slider's own units.
+            RangeSlider.GetComponent<MinMaxSlider>().slider_max.value = _slider_max.value;
+            RangeSlider.GetComponent<MinMaxSlider>().OnValueChanged.Invoke(RangeSlider.GetComponent<MinMaxSlider>().minValue, RangeSlider.GetComponent<MinMaxSlider>().maxValue);
             SetRange(startingAngle, endingAngle);
 
         }
@@ -282,7 +282,8 @@ public class Card : MonoBehaviour
     }
 
     /// <summary>
-    /// An empty minutes field keeps only the seconds. int.Parse throws on text that is not numeric.
+    /// An empty minutes field keeps only the seconds. A "min" suffix left in the field is ignored;
+    /// int.Parse throws on other text that is not numeric.
     /// </summary>
     public void SetPauseMinutesThroughtInput(string duration)
     {
@@ -293,13 +294,13 @@ public class Card : MonoBehaviour
                 SetPauseDuration((int)(pauseDuration % 60));
                 return;
             }
-            SetPauseDuration((int)(pauseDuration % 60) + int.Parse(duration) * 60);
+            SetPauseDuration((int)(pauseDuration % 60) + int.Parse(duration.Replace("min", "")) * 60);
         }
     }
 
     /// <summary>
     /// An empty seconds field keeps only the whole minutes. Under a minute the input replaces the
-    /// pause; otherwise it is added to the whole minutes.
+    /// pause; otherwise it is added to the whole minutes. An "s" suffix left in the field is ignored.
     /// </summary>
     public void SetPauseSecondsThroughtInput(string duration)
     {
@@ -313,12 +314,12 @@ public class Card : MonoBehaviour
             {
                 if (pauseDuration < 60)
                 {
-                    SetPauseDuration(int.Parse(duration));
+                    SetPauseDuration(int.Parse(duration.Replace("s", "")));
                 }
                 else
                 {
 
-                    SetPauseDuration((int)(pauseDuration - (pauseDuration % 60)) + int.Parse(duration));
+                    SetPauseDuration((int)(pauseDuration - (pauseDuration % 60)) + int.Parse(duration.Replace("s", "")));
                 }
             }
         }
@@ -404,7 +405,7 @@ public class Card : MonoBehaviour
         StartCoroutine(CoroutineUtility.WaitForSeconds(0.1f, () => {
 
             StartCoroutine(CoroutineUtility.Animation(0.15f, (float delta) => {
-                arrow.transform.localScale = Vector3.Lerp(new Vector3(1.1f, 1.1f, 1.1f), Vector3.one, delta*2);
+                arrow.transform.localScale = Vector3.Lerp(new Vector3(1.05f, 1.05f, 1.05f), Vector3.one, delta*2);
 
                 if (arrow.GetInstanceID() == _leftArrow.GetInstanceID())
                 {

@@ -138,24 +138,26 @@ public class GameManager : MonoBehaviour
         else
         {
             Destroy(transform.gameObject);
+            return;
         }
 
         sequenceObject = new();
 
         // Runs when patient communication initialises. Each parameter read is wrapped on its own,
-        // so one that fails leaves its field at the default and the others still load.
+        // so one that fails leaves its field at the default (the slider's own value for amplitude
+        // and speed) and the others still load.
         PatientManager.Communication.OnInitialization.AddListener(()=>
         {
             try
             {
                 SessionDuration = PatientManager.GPv3.GetParameter<int>("SESSION_DURATION");
-                // A duration of zero or less means the session never auto-quits.
-                infiniteSession = SessionDuration <= 0;
             }
             catch (Exception e)
             {
                 Debug.LogException(e);
             }
+            // A duration of zero or less, the default included, means the session never auto-quits.
+            infiniteSession = SessionDuration <= 0;
 
             try
             {
@@ -163,6 +165,7 @@ public class GameManager : MonoBehaviour
             }
             catch (Exception e)
             {
+                loadedAmplitudeValue = amplitudeSlider.RawValue;
                 Debug.LogException(e);
             }
 
@@ -172,6 +175,7 @@ public class GameManager : MonoBehaviour
             }
             catch (Exception e)
             {
+                loadedSpeedValue = speedSlider.RawValue;
                 Debug.LogException(e);
             }
 
@@ -179,15 +183,14 @@ public class GameManager : MonoBehaviour
             {
                 string s = PatientManager.GPv3.GetParameter<object>("sequence").ToString();
                 sequenceObject = JsonUtility.FromJson<JsonMovements>(s);
-                // The cards are built in Update, not here, so sequence changes happen on the main
-                // loop.
-                sequenceReadyToBeLoaded = true;
-
             }
             catch (Exception e)
             {
                 Debug.LogException(e);
             }
+            // The loaded values and cards are applied in Update, not here, so sequence changes
+            // happen on the main loop; a sequence that fails to load leaves none.
+            sequenceReadyToBeLoaded = true;
 
 
         });
@@ -213,6 +216,7 @@ public class GameManager : MonoBehaviour
         _maxAmplitude = amplitudeSlider.Max;
 
         SetSequenceAmplitude(amplitudeSlider.Value);
+        lastMotionOrientationQuaternion = MotionPersonna.Instance.transform.rotation;
 
         // Shows whole minutes and remaining seconds, e.g. 150 becomes "2min30s".
         SessionDurationDisplay.text = ((int)((SessionDuration - (SessionDuration % 60)) / 60)).ToString() + "min" + ((int)(SessionDuration % 60)) + "s";

@@ -7,7 +7,7 @@ public class MovementSketcher : MonoBehaviour
 {
     float maxAmplitude = 8.1f;
     float offset = 0.02f;
-    float lastAmplitude = 2;
+    float lastAmplitude = -1;
     float minAmplitude;
     float lastMinAngle;
     float lastMaxAngle;
@@ -81,9 +81,9 @@ public class MovementSketcher : MonoBehaviour
             case MovementType.ARC:
                 Debug.Log("U^pdate ARC");
                 Debug.Log($"lastMinAngle : {lastMinAngle} ; lastMaxAngle : {lastMaxAngle}");
-                // ARC is redrawn only when the amplitude changed or an angle moved more than 10
-                // degrees, so small slider moves keep the old curve. lastAmplitude is never
-                // updated here, so any amplitude other than 2 always redraws.
+                // ARC is redrawn when the amplitude differs from lastAmplitude or an angle moved
+                // more than 10 degrees. lastAmplitude is never updated here and no amplitude is -1,
+                // so every amplitude redraws.
                 if (lastAmplitude != amplitude || Mathf.Abs(lastMinAngle - startAngle) > 10f || Mathf.Abs(lastMaxAngle - endAngle) > 10f) // Nouvel amplitude
                 {
                     Debug.Log("aaaaaaaa");

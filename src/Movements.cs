@@ -741,11 +741,10 @@ public class Movements
         var amplitudeTilt = UnityEngine.Random.Range(0f, 100f);
         var angleTilt = 1f;
 
-        targetAmplitude2 += amplitudeTilt;
+        // amplitudeTilt is a percentage that places the radius between the amplitude limits.
+        targetAmplitude2 = Mathf.Lerp(amplitudeMin, amplitudeMax, amplitudeTilt / 100f);
         targetAngle2 += angleTilt;
 
-        // Adding up to 100 usually pushes the radius past amplitudeMax, so the clamp usually
-        // returns the maximum.
         targetAmplitude2 = Mathf.Clamp(targetAmplitude2, amplitudeMin, amplitudeMax);
 
         Debug.Log("--------------------------->" + targetAmplitude2 + " " + targetAmplitude + " " + amplitudeMin + " " + amplitudeMax);

@@ -83,11 +83,12 @@ public class Sequence
 
     /// <summary>
     /// The global chrono starts only on the first start of this instance; later starts keep it
-    /// running.
+    /// running. Each start plays every movement again.
     /// </summary>
     public void StartSequence()
     {
         currentMovementIndex = 0;
+        alreadyPlayedMovement.Clear();
         if (movementsInSequence.Count > 0)
         {
             sequenceInProgress = true;
@@ -103,11 +104,11 @@ public class Sequence
 
     /// <summary>
     /// Steps the index back one so PlayNextInSequence plays the same movement again. If nothing has
-    /// played yet, the index becomes -1 and the lookup fails.
+    /// played yet, the index stays 0 and the first movement plays.
     /// </summary>
     public void RestartCurrentMovement()
     {
-        currentMovementIndex--;
+        currentMovementIndex = Mathf.Max(currentMovementIndex - 1, 0);
         PlayNextInSequence();
     }
 
@@ -118,15 +119,15 @@ public class Sequence
 
     HashSet<int> alreadyPlayedMovement = new HashSet<int>();
     /// <summary>
-    /// At the end of the list the index goes back to 0. With looping it calls itself to go on; with
-    /// an empty list and looping on, this never stops.
+    /// At the end of the list the index goes back to 0. With looping it calls itself to go on,
+    /// unless the list is empty.
     /// </summary>
     public void PlayNextInSequence()
     {
         if (currentMovementIndex >= sequence.Count)
         {
             currentMovementIndex = 0;
-            if (GameManager.Instance.LoopSequence)
+            if (GameManager.Instance.LoopSequence && sequence.Count > 0)
             {
                 PlayNextInSequence();
             }
@@ -137,12 +138,12 @@ public class Sequence
         }
         else
         {
-            // Movements already in alreadyPlayedMovement are skipped by moving the index on
-            // without choosing a new movement. The movement chrono below still restarts on this
-            // call.
+            // Movements already in alreadyPlayedMovement are skipped by moving the index on and
+            // trying the next one.
             if (alreadyPlayedMovement.Contains(movementsInSequence.Find(x => x.id == sequence[currentMovementIndex]).id))
             {
                 currentMovementIndex++;
+                PlayNextInSequence();
             }
             else
             {
@@ -201,7 +202,7 @@ public class Sequence
         sequence = new List<int>();
         movementsInSequence.Clear();
         movementsInSequence = new List<Movement>();
-
+        GameManager.Instance.debug_movementsInSequence.Clear();
 
         sequenceInProgress = false;
         currentMovement = null;

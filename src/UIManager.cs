@@ -148,10 +148,10 @@ public class UIManager : MonoBehaviour
         // notification and the redraw below, since both read them.
         ExistingCards.Add(card);
         
-        // update the arrows of the previously last card
+        // update the arrows of the card now on the new card's left
         if (ExistingCards.Count >= 2)
         {
-            ExistingCards[ExistingCards.Count - 2].GetComponent<Card>().OnIndexChange.Invoke();
+            GetCardOnLeftOf(card).GetComponent<Card>().OnIndexChange.Invoke();
         }
         // Redraws every card, not only the new one, so each preview uses the current amplitude.
         UpdateMovementPreview();

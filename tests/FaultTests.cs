@@ -1,4 +1,7 @@
+using System;
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -28,6 +31,24 @@ public class FaultTests
         }
         Assert.True(farthest > 1, $"the figure moved {farthest} degrees");
         Assert.True(largestStep < 1, $"the figure jumped {largestStep} degrees");
+
+        // Each new point's amplitude, as the movement logs it, lies anywhere between 0 and 5, not
+        // mostly at 5.
+        var log = new StringWriter();
+        TextWriter error = Console.Error;
+        Console.SetError(log);
+        try
+        {
+            Scene.Do("wait 20");
+        }
+        finally
+        {
+            Console.SetError(error);
+        }
+        var amplitudes = Regex.Matches(log.ToString(), " G targetAngle : \\S+ taregtAmplitude : (\\S+)")
+            .Select(match => float.Parse(match.Groups[1].Value)).ToList();
+        Assert.True(amplitudes.Count > 10, $"{amplitudes.Count} new points");
+        Assert.True(amplitudes.Average() < 4, $"average amplitude {amplitudes.Average()}");
     }
 
     [Fact]

@@ -1,5 +1,6 @@
 using System.IO;
 using Newtonsoft.Json.Linq;
+using TMPro;
 using UnityEngine;
 using Xunit;
 
@@ -57,6 +58,10 @@ public class MainProgramTests
         GameManager.Instance.ChangePauseDuration(Player.Find("Canvas/Cards/1"), 45);
         Assert.Equal(45, GameManager.Instance.Sequence.GetMovementByID(1).duration);
         Assert.Contains("\"45\"", Scene.Show("Canvas/Cards/1/PauseDuration"));
+
+        Scene.Get<TMP_InputField>("Canvas/Cards/1/Minutes").onEndEdit.Invoke("2min");
+        Scene.Get<TMP_InputField>("Canvas/Cards/1/Seconds").onEndEdit.Invoke("10s");
+        Assert.Equal(130, GameManager.Instance.Sequence.GetMovementByID(1).duration);
     }
 
     [Fact]
@@ -98,6 +103,10 @@ public class MainProgramTests
         Assert.Contains("LeftArrow  scale (1.05, 1.05, 1.05)", screen);
         Assert.Contains("Cross  scale (1.10, 1.10, 1.10)  button clickable #FFFFFF  image #D92929", screen);
         Assert.Contains("click Canvas/Cards/0/LeftArrow: not interactable", screen);
+
+        Scene.Run("click Canvas/Movements/Linear\nclick Canvas/Movements/Sinusoid\nclick Canvas/Movements/Arc\nwait 0.1\n"
+            + "click Canvas/Cards/2/LeftArrow\nclick Canvas/Movements/Ellipsoid\nwait 0.1");
+        Assert.Contains("RightArrow  button clickable", Scene.Show("Canvas/Cards/1"));
     }
 
     [Fact]
@@ -120,7 +129,9 @@ public class MainProgramTests
     public void AmplitudeAndSpeedSlidersSetThePlayedValuesAndAreSaved()
     {
         string file = Scene.ParametersFile("{\"SESSION_DURATION\": 0}");
-        Scene.Run("click Canvas/Movements/Linear\nslide Canvas/Amplitude/Slider 8\nslide Canvas/Speed/Slider 100", file);
+        string screen = Scene.Run("click Canvas/Movements/Linear\nclick Canvas/Movements/Arc\nslide Canvas/Amplitude/Slider 2\n"
+            + "show Canvas/Cards/1/MovementPreview\nslide Canvas/Amplitude/Slider 8\nslide Canvas/Speed/Slider 100", file);
+        Assert.Contains("line 65 points 19.8x9.9", screen);
         Assert.Equal(8, GameManager.Instance.Sequence.GetAmplitude());
         Assert.Equal(240, GameManager.Instance.Sequence.Speed);
         Assert.Contains("line 3 points 79.21x0", Scene.Show("Canvas/Cards/0/MovementPreview"));
@@ -193,6 +204,12 @@ public class MainProgramTests
         JObject saved = JObject.Parse(File.ReadAllText(file));
         Assert.Equal(2, ((JArray)saved["sequence"]["content"]).Count);
         Assert.Equal(30, (float)saved["sequence"]["content"][0]["startingAngle"]);
+
+        screen = Scene.Run("click Canvas/Movements/Linear\nclick Canvas/Start\nwait 2\nshow Canvas",
+            Scene.ParametersFile("{\"amplitude\": 7, \"speed\": 80}"));
+        Assert.Contains("SessionDuration", screen);
+        Assert.Contains("Slider  slider 7 [1..10]", screen);
+        Assert.Contains("Slider  slider 80 [10..100]", screen);
 
         screen = Scene.Run("click Canvas/Quit\nwait 1\nshow Canvas/Start\nwait 1.1\nshow Canvas/Start", Scene.ParametersFile("{\"SESSION_DURATION\": 0}"));
         Assert.Single(System.Text.RegularExpressions.Regex.Matches(screen, "Start  button"));

@@ -23,6 +23,12 @@ public class RuleTests
         sequence.DeleteMovement(2);
         Assert.Equal("0_LINEAR\n1_SINUSOID\n", sequence.sequenceToString());
         Assert.Equal(120, sequence.GetSequenceDuration());
+
+        Scene.Do("click Canvas/Start");
+        sequence.DeleteMovement(0);
+        sequence.DeleteMovement(1);
+        sequence.PlayNextInSequence();
+        Assert.False(sequence.InProgress);
     }
 
     [Fact]

@@ -65,9 +65,9 @@ namespace Solvira.Research
 
         public void SendAudioImpulse()
         {
-            // The device list is fetched again here, so the index assumes the device list has not
-            // changed since OnEnable.
-            AudioDevice device = this.GetAudioDevices()[selectedDropdownValue];
+            // The device list is fetched again here; an index that no longer names a device gives
+            // null.
+            AudioDevice device = this.GetAudioDevices().ElementAtOrDefault(selectedDropdownValue);
             if (device == null)
             {
                 if (this.Verbose)
