@@ -254,19 +254,19 @@ public class Sequence
 	/// </summary>
 	public void SwitchWithNext(int MovementToSwitch)
     {
-        int indexMinusOne = sequence.IndexOf(MovementToSwitch) + 1;
-        if (indexMinusOne < sequence.Count)
+        int indexPlusOne = sequence.IndexOf(MovementToSwitch) + 1;
+        if (indexPlusOne < sequence.Count)
         {
-            if (alreadyPlayedMovement.Contains(sequence[indexMinusOne]))
+            if (alreadyPlayedMovement.Contains(sequence[indexPlusOne]))
             {
                 return;
             }
-            int tmp = sequence[indexMinusOne];
-            sequence[indexMinusOne] = MovementToSwitch;
-            sequence[indexMinusOne - 1] = tmp;
+            int tmp = sequence[indexPlusOne];
+            sequence[indexPlusOne] = MovementToSwitch;
+            sequence[indexPlusOne - 1] = tmp;
 
-            GameManager.Instance.debug_movementsInSequence[indexMinusOne] = MovementToSwitch.ToString();
-            GameManager.Instance.debug_movementsInSequence[indexMinusOne - 1] = tmp.ToString();
+            GameManager.Instance.debug_movementsInSequence[indexPlusOne] = MovementToSwitch.ToString();
+            GameManager.Instance.debug_movementsInSequence[indexPlusOne - 1] = tmp.ToString();
         }
     }
     public void ChangeMovementDuration(int mvtId, float newDuration)
