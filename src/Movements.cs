@@ -206,10 +206,6 @@ public class Movements
         {
             target.GetComponent<MonoBehaviour>()?.StartCoroutine(AnimateLinearForever(forward, time =>
             {
-                _ = Mathf.Cos(time * speed);
-
-                _ = Mathf.Sin(time * speed);
-
                 var x = Mathf.Cos(time * speed) * amplitudeAngle;
 
                 var y = Mathf.Sin(time * speed) * amplitudeAngle;
