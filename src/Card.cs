@@ -252,9 +252,7 @@ public class Card : MonoBehaviour
                 RangeSlider.GetComponent<MinMaxSlider>().maxValue = Mathf.Lerp(minBound, maxBound, _slider_max.value);
             }
 
-            // The max keeps its clamped value, and the listeners get the clamped values in the
-            // slider's own units.
-            RangeSlider.GetComponent<MinMaxSlider>().slider_max.value = _slider_max.value;
+            // The listeners get the clamped values in the slider's own units.
             RangeSlider.GetComponent<MinMaxSlider>().OnValueChanged.Invoke(RangeSlider.GetComponent<MinMaxSlider>().minValue, RangeSlider.GetComponent<MinMaxSlider>().maxValue);
             SetRange(startingAngle, endingAngle);
 
