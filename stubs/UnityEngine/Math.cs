@@ -163,8 +163,8 @@ namespace UnityEngine
 
         public override string ToString()
         {
-            int B(float f) => (int)Math.Round(Mathf.Clamp01(f) * 255);
-            return $"#{B(r):X2}{B(g):X2}{B(b):X2}" + (a < 1 ? $"{B(a):X2}" : "");
+            int ToByte(float f) => (int)Math.Round(Mathf.Clamp01(f) * 255);
+            return $"#{ToByte(r):X2}{ToByte(g):X2}{ToByte(b):X2}" + (a < 1 ? $"{ToByte(a):X2}" : "");
         }
     }
 

@@ -121,14 +121,14 @@ namespace UnityEngine
             var parts = new List<string> { new string(' ', depth * 2) + go.name };
             var t = go.transform;
             if (t is not RectTransform) parts.Add($"position {t.position} euler {t.eulerAngles}");
-            else if (Quaternion.Angle(t.localRotation, Quaternion.identity) > 0) parts.Add($"rotation {N(t.localRotation.eulerAngles.z)}");
+            else if (Quaternion.Angle(t.localRotation, Quaternion.identity) > 0) parts.Add($"rotation {Format(t.localRotation.eulerAngles.z)}");
             if (Vector3.Distance(t.localScale, Vector3.one) > 0) parts.Add($"scale {t.localScale}");
             parts.AddRange(go.components.Select(Describe).Where(d => d != null));
             output.WriteLine(string.Join("  ", parts));
             foreach (Transform child in go.transform) Show(child.gameObject, depth + 1, output);
         }
 
-        static string N(float f) => f.ToString("0.##", CultureInfo.InvariantCulture);
+        static string Format(float f) => f.ToString("0.##", CultureInfo.InvariantCulture);
 
         static string Locked(Selectable s) => s.interactable ? "" : " locked";
 
@@ -138,12 +138,12 @@ namespace UnityEngine
             TextMeshProUGUI t => $"\"{t.text}\"",
             TMP_InputField f => $"input \"{f.text}\"" + Locked(f),
             Button b => $"button {(b.interactable ? "clickable" : "disabled")} {b.colors.normalColor}",
-            Slider s => $"slider {N(s.value)} [{N(s.minValue)}..{N(s.maxValue)}]" + Locked(s),
+            Slider s => $"slider {Format(s.value)} [{Format(s.minValue)}..{Format(s.maxValue)}]" + Locked(s),
             Dropdown d => $"dropdown {d.value} [{string.Join("|", d.options.Select(o => o.text))}]" + Locked(d),
             TMP_Dropdown d => $"dropdown {d.value} [{string.Join("|", d.options.Select(o => o.text))}]",
             UILineRenderer l => l.Points.Length == 0 ? "line 0 points" : $"line {l.Points.Length} points "
-                + $"{N(l.Points.Max(p => p.x) - l.Points.Min(p => p.x))}x{N(l.Points.Max(p => p.y) - l.Points.Min(p => p.y))}",
-            Image i => $"image {i.color}" + (i.fillAmount < 1 ? $" fill {N(i.fillAmount)}" : ""),
+                + $"{Format(l.Points.Max(p => p.x) - l.Points.Min(p => p.x))}x{Format(l.Points.Max(p => p.y) - l.Points.Min(p => p.y))}",
+            Image i => $"image {i.color}" + (i.fillAmount < 1 ? $" fill {Format(i.fillAmount)}" : ""),
             _ => null
         };
     }
