@@ -5,8 +5,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// One test a job of the controls library, through its example's scene, then the rules they rest
-/// on.
+/// One test for each use of the controls library, through its example's scene, then the rules
+/// they rest on.
 /// </summary>
 public class ControlsTests
 {

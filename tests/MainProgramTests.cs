@@ -5,7 +5,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// One test a job of the main program, through MainScene's scene and the player's commands.
+/// One test for each use of the main program, through MainScene's scene and the player's
+/// commands.
 /// </summary>
 public class MainProgramTests
 {

@@ -3,7 +3,7 @@ using LorreNix.Parameters;
 using Xunit;
 
 /// <summary>
-/// The rules of the parameters that the controls library's jobs rest on.
+/// The rules of the parameters that the controls library rests on.
 /// </summary>
 public class ParametersTests
 {

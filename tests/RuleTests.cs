@@ -1,7 +1,7 @@
 using Xunit;
 
 /// <summary>
-/// The rules that the main program's jobs rest on, through the scene's own scripts.
+/// The rules that the main program rests on, through the scene's own scripts.
 /// </summary>
 public class RuleTests
 {

@@ -7,9 +7,9 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Faults that gave a wrong result, each through the scene.
+/// How the figure plays movements, and the limits on what it plays, each through the scene.
 /// </summary>
-public class FaultTests
+public class PlayedMovementTests
 {
     static float Tilt() => Quaternion.Angle(Quaternion.identity, MotionPersonna.Instance.transform.rotation);
 
