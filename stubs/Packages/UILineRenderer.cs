@@ -9,6 +9,6 @@ namespace UnityEngine.UI.Extensions
         [SerializeField] Vector2[] m_points = new Vector2[0];
         [SerializeField] float lineThickness = 2;
         public Vector2[] Points { get => m_points; set => m_points = value ?? new Vector2[0]; }
-        public float LineThickness { get => lineThickness; set => lineThickness = value; }
+        public float LineThickness => lineThickness;
     }
 }
